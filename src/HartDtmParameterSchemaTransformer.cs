@@ -332,7 +332,7 @@ namespace Fdt.Transformers.Hart
                 // from the extension.
                 if (activeProtocolId[0] == HartBasicInfo.ProtocolId)
                 {
-                    hartAddress.AddressingMode = HartDeviceAddress.AddressingModeSelection.ByShortAddress;
+                    hartAddress.AddressingMode = HartDeviceAddress.AddressingModeSelection.shortAddress;
                     hartAddress.ShortAddress = (Int32)shortAddress;
                 }
 
@@ -370,19 +370,19 @@ namespace Fdt.Transformers.Hart
             if (protocolId == HartIpInfo.ProtocolId)
             {
                 var heda = new HartDeviceIpAddress("", "", "", 0,
-                    HartDeviceAddress.AddressingModeSelection.ByShortAddress, new HartLongAddress(),
+                    HartDeviceAddress.AddressingModeSelection.shortAddress, new HartLongAddress(),
                     HartDeviceIpAddress.IpVersion.IPv4);
                 da.ProtocolSpecificDeviceAddress = heda;
             }
             else if (protocolId == HartWirelessInfo.ProtocolId)
             {
                 var hdwmd = new HartDeviceWirelessAddress("", "", 0,
-                    HartDeviceAddress.AddressingModeSelection.ByShortAddress, new HartLongAddress());
+                    HartDeviceAddress.AddressingModeSelection.shortAddress, new HartLongAddress());
                 da.ProtocolSpecificDeviceAddress = hdwmd;
             }
             else
             {
-                var hda = new HartDeviceAddress(0, "", "", HartDeviceAddress.AddressingModeSelection.ByShortAddress, new HartLongAddress());
+                var hda = new HartDeviceAddress(0, "", "", HartDeviceAddress.AddressingModeSelection.shortAddress, new HartLongAddress());
                 da.ProtocolSpecificDeviceAddress = hda;
             }
 

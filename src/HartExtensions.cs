@@ -107,10 +107,10 @@ namespace Fdt.Transformers.Hart
 
                 switch (name)
                 {
-                    case "shortAddress": return HartDeviceAddress.AddressingModeSelection.Short;
-                    case "shortTag": return HartDeviceAddress.AddressingModeSelection.Tag;
-                    case "longTag": return HartDeviceAddress.AddressingModeSelection.LongTag;
-                    case "longAddress": return HartDeviceAddress.AddressingModeSelection.Long;
+                    case "shortAddress": return HartDeviceAddress.AddressingModeSelection.shortAddress;
+                    case "shortTag": return HartDeviceAddress.AddressingModeSelection.shortTag;
+                    case "longTag": return HartDeviceAddress.AddressingModeSelection.longTag;
+                    case "longAddress": return HartDeviceAddress.AddressingModeSelection.longAddress;
                 }
 
                 throw new FdtXmlTransformationException("Undefined enum value in addressingMode");
@@ -123,19 +123,19 @@ namespace Fdt.Transformers.Hart
                 // unchanged.
                 switch (value)
                 {
-                    case HartDeviceAddress.AddressingModeSelection.Short:
+                    case HartDeviceAddress.AddressingModeSelection.shortAddress:
                         SetEnumVariable(GetVariableNode("addressingMode", "HartDeviceAddress"), "shortAddress", 0);
                         break;
 
-                    case HartDeviceAddress.AddressingModeSelection.Tag:
+                    case HartDeviceAddress.AddressingModeSelection.shortTag:
                         SetEnumVariable(GetVariableNode("addressingMode", "HartDeviceAddress"), "shortTag", 1);
                         break;
 
-                    case HartDeviceAddress.AddressingModeSelection.LongTag:
+                    case HartDeviceAddress.AddressingModeSelection.longTag:
                         SetEnumVariable(GetVariableNode("addressingMode", "HartDeviceAddress"), "longTag", 2);
                         break;
 
-                    case HartDeviceAddress.AddressingModeSelection.Long:
+                    case HartDeviceAddress.AddressingModeSelection.longAddress:
                         SetEnumVariable(GetVariableNode("addressingMode", "HartDeviceAddress"), "longAddress", 3);
                         break;
                 }

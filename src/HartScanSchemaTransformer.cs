@@ -61,7 +61,7 @@ namespace Fdt.Transformers.Hart
                     string deviceLongTag = "";
                     string deviceAddress4122 = "";
                     uint? deviceIpPort = null;
-                    HartDeviceAddress.AddressingModeSelection selection = HartDeviceAddress.AddressingModeSelection.ShortAddress; // default
+                    HartDeviceAddress.AddressingModeSelection selection = HartDeviceAddress.AddressingModeSelection.shortAddress; // default
                     // A short address that is missing or not an integer aborts the whole scan
                     // instead of skipping the single device.
                     if (!int.TryParse(GetAttributeWithCheck(element, "shortAddress").Value, out deviceAddress))
@@ -75,13 +75,13 @@ namespace Fdt.Transformers.Hart
                     switch (GetAttributeWithCheck(element, "addressingMode").Value)
                     {
                         case "shortTag":
-                            selection = HartDeviceAddress.AddressingModeSelection.ShortTag;
+                            selection = HartDeviceAddress.AddressingModeSelection.shortTag;
                             break;
                         case "longTag":
-                            selection = HartDeviceAddress.AddressingModeSelection.LongTag;
+                            selection = HartDeviceAddress.AddressingModeSelection.longTag;
                             break;
                         case "shortAddress":
-                            selection = HartDeviceAddress.AddressingModeSelection.ShortAddress;
+                            selection = HartDeviceAddress.AddressingModeSelection.shortAddress;
                             break;
                         default:
                             throw new FdtXmlTransformationException("Undefined enum value in addressingMode");
@@ -163,7 +163,7 @@ namespace Fdt.Transformers.Hart
                     var address = HartDtmParameterSchemaTransformer.CreateAddressInfo(HartBasicInfo.ProtocolId);
 
                     var hartDeviceAddress = HartDtmParameterSchemaTransformer.GetHartDeviceAddress(ref address);
-                    hartDeviceAddress.AddressingMode = HartDeviceAddress.AddressingModeSelection.ShortAddress;
+                    hartDeviceAddress.AddressingMode = HartDeviceAddress.AddressingModeSelection.shortAddress;
                     hartDeviceAddress.LongTag = "";
                     hartDeviceAddress.ShortAddress = addr;
                     hartDeviceAddress.ShortTag = "";
@@ -228,17 +228,17 @@ namespace Fdt.Transformers.Hart
                     }
                     deviceShortTag = FdtSchemaTransformer<FdtScanSchemaTransformer>.GetAttributeWithCheck(deviceIdentification, NsHartIdentExtended, "shortTag").Value;
                     deviceLongTag = FdtSchemaTransformer<FdtScanSchemaTransformer>.GetAttributeWithCheck(deviceIdentification, NsHartIdentExtended, "longTag").Value;
-                    HartDeviceAddress.AddressingModeSelection selection = HartDeviceAddress.AddressingModeSelection.ShortAddress; // default
+                    HartDeviceAddress.AddressingModeSelection selection = HartDeviceAddress.AddressingModeSelection.shortAddress; // default
                     switch (FdtSchemaTransformer<FdtScanSchemaTransformer>.GetAttributeWithCheck(deviceIdentification, NsHartIdentExtended, "addressingMode").Value)
                     {
                         case "shortTag":
-                            selection = HartDeviceAddress.AddressingModeSelection.ShortTag;
+                            selection = HartDeviceAddress.AddressingModeSelection.shortTag;
                             break;
                         case "longTag":
-                            selection = HartDeviceAddress.AddressingModeSelection.LongTag;
+                            selection = HartDeviceAddress.AddressingModeSelection.longTag;
                             break;
                         case "shortAddress":
-                            selection = HartDeviceAddress.AddressingModeSelection.ShortAddress;
+                            selection = HartDeviceAddress.AddressingModeSelection.shortAddress;
                             break;
                         default:
                             throw new FdtXmlTransformationException("Undefined enum value in addressingMode");
@@ -291,7 +291,7 @@ namespace Fdt.Transformers.Hart
                     var addr = HartDtmParameterSchemaTransformer.CreateAddressInfo(HartBasicInfo.ProtocolId);
 
                     var deviceAddr = HartDtmParameterSchemaTransformer.GetHartDeviceAddress(ref addr);
-                    deviceAddr.AddressingMode = HartDeviceAddress.AddressingModeSelection.ShortAddress;
+                    deviceAddr.AddressingMode = HartDeviceAddress.AddressingModeSelection.shortAddress;
                     deviceAddr.LongTag = "";
                     deviceAddr.ShortAddress = deviceAddress;
                     deviceAddr.ShortTag = "";
