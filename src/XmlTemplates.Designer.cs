@@ -48,11 +48,9 @@ namespace Fdt.Transformers.Hart {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;Request xmlns:xsi=&quot;http://www.w3.org/2001/XMLSchema-instance&quot; xmlns=&quot;x-schema:#Root&quot;&gt;
-        ///  &lt;Connect&gt;
-        ///    &lt;ConnectToFdt /&gt;
-        ///  &lt;/Connect&gt;
-        ///&lt;/Request&gt;.
+        ///   Looks up a localized string similar to &lt;FDT xmlns=&quot;x-schema:#FDTHART_ExtendedCommunicationSchema&quot;&gt;
+        ///  &lt;ConnectRequest /&gt;
+        ///&lt;/FDT&gt;.
         /// </summary>
         internal static string ConnectRequestXmlTemplate {
             get {
