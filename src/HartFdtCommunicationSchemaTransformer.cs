@@ -999,10 +999,9 @@ namespace Fdt.Transformers.Hart
             XElement element = rootElement.Descendants(NsHartCommunication + "DataExchangeResponse").FirstOrDefault();
             if (element != null)
             {
-                // Any burstFrame attribute, even "0", classifies the response as a burst response.
-                // The parser itself treats only "1" as a burst frame.
+                // As in the parser, only burstFrame="1" marks a burst response.
                 XAttribute burstFrame = element.Attribute("burstFrame");
-                if (burstFrame != null)
+                if (burstFrame != null && burstFrame.Value == "1")
 
                 {
                     return TypeOfTransactionResponse.BurstTransactionResponse;
