@@ -244,8 +244,8 @@ namespace Fdt.Transformers.Hart
             networkDataInfo.Verify();
 
             var nd = (NetworkData<HartNetworkData>)networkDataInfo.NetworkDataItems[0];
-            // A missing HART revision is written as 0 and a missing range as
-            // NoPollingAddressRange, so both attributes always get a value.
+            // A missing HART revision is written as 0. A missing range, like NoPollingAddressRange,
+            // leaves the range empty, which reads back as NoPollingAddressRange.
             attributes.HartVersion = nd.ProtocolSpecificNetworkData.HartRevision ?? 0;
             attributes.PollingAddressRange = nd.ProtocolSpecificNetworkData.PollingAddressRange ?? HartNetworkData.PollingAddressRangeSelection.NoPollingAddressRange;
 

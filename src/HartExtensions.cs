@@ -266,11 +266,14 @@ namespace Fdt.Transformers.Hart
             {
                 int index;
                 // The names are literal strings with spaces, "0 to 15" and "0 to 63". They must
-                // match the constructor's table character for character.
+                // match the constructor's table character for character. The empty name the
+                // constructor starts with, which the setter leaves for NoPollingAddressRange,
+                // reads as NoPollingAddressRange.
                 string name = GetEnumVariable(GetVariableNode("pollingAddressRange", "HartNetworkData"), out index);
 
                 switch (name)
                 {
+                    case "": return HartNetworkData.PollingAddressRangeSelection.NoPollingAddressRange;
                     case "0 to 15": return HartNetworkData.PollingAddressRangeSelection.Range_0_to_15;
                     case "0 to 63": return HartNetworkData.PollingAddressRangeSelection.Range_0_to_63;
                 }
