@@ -154,9 +154,54 @@ namespace Fdt.Transformers.Hart
 
         public override String ChangeNetworkDataInfo(string oldParameterDocument, NetworkDataInfo newInfo, List<Guid> activeProtocolId)
         {
-            // Network data is not updated by this transformer; the document is returned unchanged
-            // for any input.
-            return oldParameterDocument;
+            try
+            {
+                newInfo.Verify();
+            }
+            catch (Exception e)
+            {
+                throw new FdtXmlTransformationException("Invalid parameter newInfo.", e);
+            }
+
+            // Network data info that holds no HART network data leaves the document as given.
+            var networkData = newInfo.NetworkDataItems.OfType<NetworkData<HartNetworkData>>().FirstOrDefault();
+            if (networkData == null)
+                return oldParameterDocument;
+
+            try
+            {
+                var oldRoot = GetRootFromXml(oldParameterDocument);
+                var root = GetElementWithCheck(oldRoot, NsParameters, "DtmDevice");
+
+                HartExtensions attributes = null;
+                try
+                {
+                    attributes = new HartExtensions(root, false);
+                }
+                catch (Exception e)
+                {
+                    // Same rule as in SetActiveProtocol: a missing extension is tolerated only for
+                    // the basic variant, which then keeps no network data.
+                    if (ReadHartActiveProtocolIdWithCheck(activeProtocolId) != HartBasicInfo.ProtocolId)
+                        throw new FdtXmlTransformationException("Missing or incomplete mandatory FdtHartExtension in Parameter XML", e);
+                }
+
+                if (attributes != null)
+                {
+                    // A null value keeps the stored one.
+                    var nd = networkData.ProtocolSpecificNetworkData;
+                    if (nd.HartRevision.HasValue)
+                        attributes.HartVersion = nd.HartRevision.Value;
+                    if (nd.PollingAddressRange.HasValue)
+                        attributes.PollingAddressRange = nd.PollingAddressRange.Value;
+                }
+
+                return oldRoot.ToString();
+            }
+            catch (Exception e)
+            {
+                throw new FdtXmlTransformationException("XML does not comply with DTMParameterSchema definition.", e);
+            }
         }
 
 
