@@ -40,20 +40,9 @@ namespace Fdt.Transformers.Hart
                 // outer catch below.
                 var root = GetElementWithCheck(xmlRoot, NsParameters, "DtmDevice");
 
-                HartExtensions attributes = null;
                 // Only the basic protocol variant may lack the HART extension; for it the document
-                // is returned unchanged, for any other variant the failure is rethrown.
-                try
-                {
-                    attributes = new HartExtensions(root, false);
-                }
-                catch (Exception e)
-                {
-                    // This call also throws when the list is null or holds no HART protocol id, so
-                    // a bad list surfaces here before the extension is touched.
-                    if (ReadHartActiveProtocolIdWithCheck(activeProtocolId) != HartBasicInfo.ProtocolId)
-                        throw new FdtXmlTransformationException("Missing or incomplete mandatory FdtHartExtension in Parameter XML", e);
-                }
+                // is returned unchanged.
+                HartExtensions attributes = OpenHartExtensions(root, activeProtocolId);
 
                 if (attributes != null)
                     attributes.ActiveProtocolId = ReadHartActiveProtocolIdWithCheck(activeProtocolId);
@@ -97,18 +86,9 @@ namespace Fdt.Transformers.Hart
                 // or SlaveAddress the short address is silently not written.
                 SetSlaveAddressFromDtmDevice(root, address.ShortAddress);
 
-                HartExtensions attributes = null;
-                try
-                {
-                    attributes = new HartExtensions(root, false);
-                }
-                catch (Exception e)
-                {
-                    // Same rule as in SetActiveProtocol: a missing extension is tolerated only for
-                    // the basic variant, and then only the slave address is changed.
-                    if (ReadHartActiveProtocolIdWithCheck(activeProtocolId) != HartBasicInfo.ProtocolId)
-                        throw new FdtXmlTransformationException("Missing or incomplete mandatory FdtHartExtension in Parameter XML", e);
-                }
+                // Same rule as in SetActiveProtocol: a missing extension is tolerated only for
+                // the basic variant, and then only the slave address is changed.
+                HartExtensions attributes = OpenHartExtensions(root, activeProtocolId);
 
                 if (attributes != null)
                 {
@@ -173,18 +153,9 @@ namespace Fdt.Transformers.Hart
                 var oldRoot = GetRootFromXml(oldParameterDocument);
                 var root = GetElementWithCheck(oldRoot, NsParameters, "DtmDevice");
 
-                HartExtensions attributes = null;
-                try
-                {
-                    attributes = new HartExtensions(root, false);
-                }
-                catch (Exception e)
-                {
-                    // Same rule as in SetActiveProtocol: a missing extension is tolerated only for
-                    // the basic variant, which then keeps no network data.
-                    if (ReadHartActiveProtocolIdWithCheck(activeProtocolId) != HartBasicInfo.ProtocolId)
-                        throw new FdtXmlTransformationException("Missing or incomplete mandatory FdtHartExtension in Parameter XML", e);
-                }
+                // Same rule as in SetActiveProtocol: a missing extension is tolerated only for
+                // the basic variant, which then keeps no network data.
+                HartExtensions attributes = OpenHartExtensions(root, activeProtocolId);
 
                 if (attributes != null)
                 {
@@ -566,6 +537,26 @@ namespace Fdt.Transformers.Hart
                         throw new FdtXmlTransformationException("XML does not comply with DTMParameterSchema definition. (missing <slaveAddress>");
                     xa.Value = slaveAddress.ToString();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Opens the FdtHartExtension of a DtmDevice. Only the basic protocol variant may lack it:
+        /// for it null is returned, for any other variant the failure is rethrown.
+        /// </summary>
+        private static HartExtensions OpenHartExtensions(XElement deviceNode, List<Guid> activeProtocolId)
+        {
+            try
+            {
+                return new HartExtensions(deviceNode, false);
+            }
+            catch (Exception e)
+            {
+                // This call also throws when the list is null or holds no HART protocol id, so
+                // a bad list surfaces here before the extension is touched.
+                if (ReadHartActiveProtocolIdWithCheck(activeProtocolId) != HartBasicInfo.ProtocolId)
+                    throw new FdtXmlTransformationException("Missing or incomplete mandatory FdtHartExtension in Parameter XML", e);
+                return null;
             }
         }
 
