@@ -330,6 +330,8 @@ namespace Fdt.Transformers.Hart
                     hartAddress.LongTag = attributes.LongTag;
                     hartAddress.ShortTag = attributes.ShortTag;
                     hartAddress.ShortAddress = (Int32)shortAddress;
+                    hartAddress.LongAddress = new HartLongAddress((byte)attributes.LongAddressByte1, (byte)attributes.LongAddressByte2, (byte)attributes.LongAddressByte3,
+                                                                  (byte)attributes.LongAddressByte4, (byte)attributes.LongAddressByte5);
 
                     if (hartAddress is HartDeviceIpAddress)
                     {

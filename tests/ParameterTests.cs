@@ -97,6 +97,7 @@ namespace Fdt.Transformers.Hart.Tests
             Assert.Equal("::1", ip.Address);
             Assert.Equal(5094u, ip.Port);
             Assert.Equal(HartDeviceIpAddress.IpVersion.IPv6, ip.IpProtocolVersion);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, new[] { ip.LongAddress.Address1, ip.LongAddress.Address2, ip.LongAddress.Address3, ip.LongAddress.Address4, ip.LongAddress.Address5 });
             Assert.Equal(5u, networkData.HartRevision);
             Assert.Equal(HartNetworkData.PollingAddressRangeSelection.Range_0_to_15, networkData.PollingAddressRange);
         }
