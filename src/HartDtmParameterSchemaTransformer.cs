@@ -191,9 +191,8 @@ namespace Fdt.Transformers.Hart
         {
             var node = new XElement(NsParameters + "DtmDevice");
 
-            // Only the first device address is used, and it must be a
-            // DeviceAddress<HartDeviceAddress>; any other type makes this cast throw.
-            var address = (DeviceAddress<HartDeviceAddress>)addressInfo.DeviceAddresses[0];
+            // The first HART device address is used, as GetHartDeviceAddress finds it.
+            var address = new DeviceAddress<HartDeviceAddress> { ProtocolSpecificDeviceAddress = GetHartDeviceAddress(ref addressInfo) };
 
             node.Add(new XAttribute(Fdt121Schema.NsFdt + "tag", systemGuiLabel));
 

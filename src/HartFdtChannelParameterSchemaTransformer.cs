@@ -127,7 +127,7 @@ namespace Fdt.Transformers.Hart
                 string lockState = ioSignalInfo.IsLocked ? "1" : "0";
 
                 // signalInfo attributes
-                string signalType = "input";
+                string signalType = ioSignalInfo.SignalType == SignalType.Input ? "input" : "output";
                 // Data type and byte length are always written as float and 4, which are the only
                 // values CreateChannelInfoFromXml accepts back.
                 string dataType = "float";

@@ -1008,9 +1008,9 @@ namespace Fdt.Transformers.Hart
                 }
                 return TypeOfTransactionResponse.TransactionResponse;
             }
-            // An UnsubscribeResponse is reported as an abort-type transaction response, which the
-            // caller uses to end the burst stream.
-            element = rootElement.Descendants(NsHartCommunication + "UnsubscribeResponse").FirstOrDefault();
+            // An UnsubscribeResponse, which the caller uses to end the burst stream, and an Abort
+            // are reported as an abort-type transaction response.
+            element = rootElement.Descendants(NsHartCommunication + "UnsubscribeResponse").FirstOrDefault() ?? rootElement.Descendants(NsHartCommunication + "Abort").FirstOrDefault();
             if (element != null)
             {
                 return TypeOfTransactionResponse.AbortTransactionResponse;

@@ -143,6 +143,7 @@ namespace Fdt.Transformers.Hart.Tests
             Assert.Equal(TypeOfTransactionResponse.TransactionResponse, transformer.GetTypeOfTransactionResponse(Document("<DataExchangeResponse burstFrame=\"0\"/>")));
             Assert.Equal(TypeOfTransactionResponse.TransactionResponse, transformer.GetTypeOfTransactionResponse(Document("<DataExchangeResponse/>")));
             Assert.Equal(TypeOfTransactionResponse.AbortTransactionResponse, transformer.GetTypeOfTransactionResponse(transformer.CreateUnsubscribeResponseXml(new HartUnsubscribeResponse(Reference))));
+            Assert.Equal(TypeOfTransactionResponse.AbortTransactionResponse, transformer.GetTypeOfTransactionResponse(transformer.CreateAbortXml(Reference)));
             Assert.Equal(TypeOfTransactionResponse.Error, transformer.GetTypeOfTransactionResponse(transformer.CreateCommunicationErrorXmlForResponses("device")));
             Assert.Throws<FdtXmlTransformationException>(() => transformer.GetTypeOfTransactionResponse(Document("<ConnectResponse/>")));
 

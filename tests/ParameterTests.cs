@@ -86,6 +86,13 @@ namespace Fdt.Transformers.Hart.Tests
 
             Assert.Equal(new[] { "pv", "sv", "cc" }, XElement.Parse(document).Descendants(Fdt121Schema.NsFdt + "ChannelReference").Select(reference => reference.Attribute("idref").Value));
 
+            // The HART address is found behind another entry and in an IP-typed wrapper too.
+            AddressInfo info = IpAddressInfo(3, "PT-1");
+            var wrapped = new AddressInfo(HartIpInfo.ProtocolId) { DeviceAddresses = new FdtList<DeviceAddress>(new DeviceAddress<int>(),
+                new DeviceAddress<HartDeviceIpAddress> { ProtocolSpecificDeviceAddress = (HartDeviceIpAddress)HartDtmParameterSchemaTransformer.GetHartDeviceAddress(ref info) }) };
+            Assert.Equal(document, transformer.CreateParameterXml(wrapped, signals, channels, NetworkData(5, HartNetworkData.PollingAddressRangeSelection.Range_0_to_15),
+                                                                  "Pressure 1", new List<Guid> { HartIpInfo.ProtocolId }));
+
             HartNetworkData networkData;
             List<Guid> activeProtocolId;
             var ip = Assert.IsType<HartDeviceIpAddress>(Read(document, out networkData, out activeProtocolId));
